@@ -923,6 +923,34 @@ namespace LANNOLOR.DB4CLR
 			return aOut;
 			}
 
+		/// <summary>
+		/// Fills the native date structure from the parts of a date; the milliseconds are 0.
+		/// </summary>
+		static DateTimeHolder GetDateTimeHolder( short nYear, short nMonth, short nDay, short nHour, short nMinute, short nSecond )
+			{
+			DateTimeHolder DTHolder = new DateTimeHolder();
+			DTHolder.nYear = nYear;
+			DTHolder.nMonth = nMonth;
+			DTHolder.nDay = nDay;
+			DTHolder.nHour = nHour;
+			DTHolder.nMinute = nMinute;
+			DTHolder.nSecond = nSecond;
+			return DTHolder;
+			}
+
+		/// <summary>
+		/// Copies a start time into the native date structure; a null pointer gives all zeros.
+		/// </summary>
+		static unsafe DateTimeHolder GetDateTimeHolder( SDateTime * pdt )
+			{
+			if ( pdt == null )
+				return new DateTimeHolder();
+
+			DateTimeHolder DTHolder = GetDateTimeHolder( pdt->nYear, pdt->nMonth, pdt->nDay, pdt->nHour, pdt->nMinute, pdt->nSecond );
+			DTHolder.nMilli = (short) pdt->nMilli;
+			return DTHolder;
+			}
+
 
 		#region API
 
@@ -1878,6 +1906,35 @@ namespace LANNOLOR.DB4CLR
 			}
 		}
 
+		public unsafe void GetSecToken(
+			string strFileName,		// The filename to get the security token for
+			uint dwChallenge,		// A random number created with GetChallenge
+			short nYear, short nMonth, short nDay, short nHour, short nMinute, short nSecond, // datestamp gotten with Challenge
+			uint dwResp,			// Number encrypted with user password
+			char * pSecToken,		// Points to the buffer for returned security token
+			out short pnSecTokenChars,	// Number of chars in secruity token INCLUDING '\0'
+			short nMaxSecTokenChars,// Max number of chars the output buffer can hold INCLUDING '\0'
+			out short pRet,			// Error code returned as RetCode
+			string pMachine				// For Novi
+			)
+		{
+			m_hrComErr = 0xFFFFFFFF;
+
+			char[] aFileName = GetCharArray(strFileName);
+			DateTimeHolder DTHolder = GetDateTimeHolder(nYear, nMonth, nDay, nHour, nMinute, nSecond);
+
+			pRet = DllEncryptGetSecToken(
+				aFileName,			// The filename to get the security token for
+				dwChallenge,		// A random number created with GetChallenge
+				&DTHolder,			// datestamp gotten with Challenge
+				dwResp,				// Number encrypted with user password
+				(IntPtr) pSecToken,	// Points to the buffer for returned security token
+				out pnSecTokenChars,	// Number of chars in secruity token INCLUDING '\0'
+				nMaxSecTokenChars,	// Max number of chars the output buffer can hold
+				out m_hrComErr		// Failure only
+				);
+		}
+
 		public void ChangeSecToken(
 			string pFileName,		// The filename  to change the security token for
 			string pCurrentSecToken,// The current security token
@@ -1984,6 +2041,98 @@ namespace LANNOLOR.DB4CLR
 			}
 		}
 
+		public unsafe void Compress(
+			string pFileName,		// Database name
+			uint dwNewBlkSize,		// New Index block size
+			uint dwNewKeyLth,		// New Key length
+			short nPercFreeData,	// Percent free space for data
+			short nPercFreeIndex,	// Percent free space for index
+			byte bUseExistCompress,	// If TRUE, uses existing compression
+			byte bDataCompress,		// Else uses this data compression
+			byte bKeyCompress,		// and this key compression
+			uint dwBufferSize,		// Buffer size recommended, else 0
+			out uint pdwKeyLth,		// Returns key length of database
+			DB4COMPRESSTYPE cfCompression,	// Compression format to recompress to
+			byte bUseExistRecLog,	// Use an existing record log file
+			string pFileNameRecLog,	// Else the record log file to use
+			uint dwMaxSizeRecLog,	// The max record log file size. If zero, uses existing
+			string pSecToken,		// Current password
+			byte bChgEncryption,	// Change encryption on compress
+			string pNewSecToken,	// New password
+			byte bAllowBackDoor,	// Allow backdoor or not
+			out short pRet,			// Error code returned as RetCode
+			string pMachine				// For Novi
+			)
+			{
+			pdwKeyLth = 0;
+			if ( m_Token != IntPtr.Zero )
+				{
+				pRet = (short) DB4Return.STAT_ALREADY;
+				return;
+				}
+
+			m_hrComErr = 0xFFFFFFFF;
+
+			CompressParms Parms = new CompressParms();
+			Parms.dwNewBlkSize = dwNewBlkSize;
+			Parms.dwNewKeyLth = dwNewKeyLth;
+			Parms.nPercFreeData = (uint) nPercFreeData;
+			Parms.nPercFreeIndex = (uint) nPercFreeIndex;
+			Parms.bUseExistCompress = bUseExistCompress;
+			Parms.bDataCompress = bDataCompress;
+			Parms.bKeyCompress = bKeyCompress;
+			Parms.dwBufferSize = dwBufferSize;
+			Parms.cfCompression = (uint) cfCompression;
+			Parms.bUseExistRecLog = bUseExistRecLog;
+			Parms.dwMaxSizeRecLog = dwMaxSizeRecLog;
+			Parms.bChgEncryption = bChgEncryption;
+			Parms.bAllowBackDoor = bAllowBackDoor;
+
+			pRet = DllEncryptCompress(
+				GetCharArray(pFileName),		// Database name
+				&Parms,						// Parameter block
+				out pdwKeyLth,				// Returns key length of database
+				GetCharArray(pFileNameRecLog),	// Name of RecLog
+				GetCharArray(pSecToken),		// Current password
+				GetCharArray(pNewSecToken),		// New password
+				out m_hrComErr,				// COM error 
+				out m_Token					// The client token
+				);
+
+			// CompressNext continues the session that the native call started.
+			if ( pRet == 0 )
+				m_tid = Thread.CurrentThread.GetHashCode();			// The last opened thread 
+			}
+
+		public unsafe void GetSecTokenLogFile(
+			string strFileName,			// Record logging file name
+			uint dwChallenge,			// Challenge
+			short nYear, short nMonth, short nDay, short nHour, short nMinute, short nSecond, // datestamp gotten with Challenge
+			uint dwResp,				// Encrypted challenge
+			char * pSecToken,			// Output char array
+			out short pnSecTokenChars,	// Number of chars returned INCLUDING '\0'
+			short nMaxSecTokenChars,	// Max number of chars 
+			out short pRet,				// The return code
+			string pMachine				// For Novi
+			)
+		{
+			m_hrComErr = 0xFFFFFFFF;
+
+			char[] aFileName = GetCharArray(strFileName);
+			DateTimeHolder DTHolder = GetDateTimeHolder(nYear, nMonth, nDay, nHour, nMinute, nSecond);
+
+			pRet = DllEncryptGetSecTokenLogFile(
+				aFileName,			// Record logging file name
+				dwChallenge,		// Challenge
+				&DTHolder,			// datestamp gotten with Challenge
+				dwResp,				// Encrypted challenge
+				(IntPtr) pSecToken,	// Output char array
+				out pnSecTokenChars,	// Number of chars returned INCLUDING '\0'
+				nMaxSecTokenChars,	// Max number of chars 
+				out m_hrComErr		// COM error 
+				);
+		}
+
 		#endregion // IDB4Encrypt
 
 		#region // IDB4Exclusive
@@ -2039,18 +2188,19 @@ namespace LANNOLOR.DB4CLR
 
 			}
 
-		public void GetRecordLogStatus(
+		public unsafe void GetRecordLogStatus(
 			string pFileName,		// The filename to get the challenge from
 			out byte pbActive,		// Active logging?
 			out byte pbEnabled,		// Is logging enabled?
 			out uint pdwBufSize,	// The size of the output buffers
-			IntPtr pOutLogFileName,	// The name of the logfile
+			byte * pOutLogFileName,	// The name of the logfile
 			out uint pdwOutChars,	// Chars in pOutLogFileName
 			uint dwMaxChars,		// Max chars in pOutLogFileName
 			out byte pbReset,
-			IntPtr pDateTime,
+			SDateTime * pDateTime,
 			out byte pbEncrypted,
-			out short pRet			// Error code returned as RetCode
+			out short pRet,			// Error code returned as RetCode
+			string pMachine				// For Novi
 			)
 		{
 
@@ -2074,11 +2224,11 @@ namespace LANNOLOR.DB4CLR
 				out pbActive,		// Active logging?
 				out pbEnabled,		// Is logging enabled?
 				out pdwBufSize,		// The size of the output buffers
-				pOutLogFileName,	// The name of the logfile
+				(IntPtr) pOutLogFileName,	// The name of the logfile
 				out pdwOutChars,	// Chars in pOutLogFileName
 				dwMaxChars,			// Max chars in pOutLogFileName
 				out pbReset,
-				pDateTime,
+				(IntPtr) pDateTime,
 				out pbEncrypted,
 				out m_hrComErr		// Error from COM
 				);
@@ -2502,6 +2652,134 @@ namespace LANNOLOR.DB4CLR
 				// Not implemented
 			}
 
+		public unsafe void OpenRecordLog(
+			string pFileName,		// The database file whose record log is read
+			SDateTime * pdtStart,	// Entries before this time are skipped; null for all
+			byte * pOutLogFileName,	// The name of the log file
+			out uint pdwOutChars,	// Chars in pOutLogFileName
+			uint dwMaxChars,		// Max chars in pOutLogFileName
+			SDateTime * pTimeOnFile,	// The output date and time
+			string pSecToken,		// The security token
+			out short pOutRC,		// Error code returned as RetCode
+			string pMachine			// For Novi
+			)
+			{
+			pdwOutChars = 0;
+			if ( m_Token != IntPtr.Zero )
+				{
+				pOutRC = (short) DB4Return.STAT_ALREADY;
+				return;
+				}
+
+			m_hrComErr = 0xFFFFFFFF;
+
+			char[] aFileName = GetCharArray(pFileName);
+			char[] aSecToken = GetCharArray(pSecToken);
+			DateTimeHolder DTHolder = GetDateTimeHolder(pdtStart);
+
+			pOutRC = DllEncryptOpenRecordLog(
+				aFileName,			// The database file whose record log is read
+				(byte) (pdtStart != null ? 1 : 0),	// Use the input date and time
+				&DTHolder,			// The input date and time
+				pOutLogFileName,	// The name of the log file
+				out pdwOutChars,	// Chars in pOutLogFileName
+				dwMaxChars,			// Max chars in pOutLogFileName
+				(IntPtr) pTimeOnFile,	// The output date and time
+				aSecToken,			// The security token
+				out m_hrComErr,		// Error from COM
+				out m_Token			// The client token
+				);
+
+			if ( pOutRC == 0 )
+				m_tid = Thread.CurrentThread.GetHashCode();			// The last opened thread 
+			}
+
+		public unsafe void OpenRecordLogArchive(
+			string pFileName,		// The record log archive file name
+			SDateTime * pdtStart,	// Entries before this time are skipped; null for all
+			byte * pOutLogFileName,	// The name of the database file
+			out uint pdwOutChars,	// Chars in pOutLogFileName
+			uint dwMaxChars,		// Max chars in pOutLogFileName
+			SDateTime * pTimeOnFile,	// The output date and time
+			string pSecToken,		// The security token
+			out short pOutRC,		// Error code returned as RetCode
+			string pMachine			// For Novi
+			)
+			{
+			pdwOutChars = 0;
+			if ( m_Token != IntPtr.Zero )
+				{
+				pOutRC = (short) DB4Return.STAT_ALREADY;
+				return;
+				}
+
+			m_hrComErr = 0xFFFFFFFF;
+
+			char[] aFileName = GetCharArray(pFileName);
+			char[] aSecToken = GetCharArray(pSecToken);
+			DateTimeHolder DTHolder = GetDateTimeHolder(pdtStart);
+
+			pOutRC = DllEncryptOpenRecordLogArchive(
+				aFileName,			// The record log archive file name
+				(byte) (pdtStart != null ? 1 : 0),	// Use the input date and time
+				&DTHolder,			// The input date and time
+				pOutLogFileName,	// The name of the database file
+				out pdwOutChars,	// Chars in pOutLogFileName
+				dwMaxChars,			// Max chars in pOutLogFileName
+				(IntPtr) pTimeOnFile,	// The output date and time
+				aSecToken,			// The security token
+				out m_hrComErr,		// Error from COM
+				out m_Token			// The client token
+				);
+
+			if ( pOutRC == 0 )
+				m_tid = Thread.CurrentThread.GetHashCode();			// The last opened thread 
+			}
+
+		public unsafe void OpenRecordLogDisconnected(
+			string pFileName,		// The record log file name
+			uint dwBufLth,			// The buffer length
+			SDateTime * pdtStart,	// Entries before this time are skipped; null for all
+			byte * pOutLogFileName,	// The name of the database file
+			out uint pdwOutChars,	// Chars in pOutLogFileName
+			uint dwMaxChars,		// Max chars in pOutLogFileName
+			SDateTime * pTimeOnFile,	// The output date and time
+			string pSecToken,		// The security token
+			out short pOutRC,		// Error code returned as RetCode
+			string pMachine			// For Novi
+			)
+			{
+			pdwOutChars = 0;
+			if ( m_Token != IntPtr.Zero )
+				{
+				pOutRC = (short) DB4Return.STAT_ALREADY;
+				return;
+				}
+
+			m_hrComErr = 0xFFFFFFFF;
+
+			char[] aFileName = GetCharArray(pFileName);
+			char[] aSecToken = GetCharArray(pSecToken);
+			DateTimeHolder DTHolder = GetDateTimeHolder(pdtStart);
+
+			pOutRC = DllEncryptOpenRecordLogDisconnected(
+				aFileName,			// The record log file name
+				dwBufLth,			// The buffer length
+				(byte) (pdtStart != null ? 1 : 0),	// Use the input date and time
+				&DTHolder,			// The input date and time
+				pOutLogFileName,	// The name of the database file
+				out pdwOutChars,	// Chars in pOutLogFileName
+				dwMaxChars,			// Max chars in pOutLogFileName
+				(IntPtr) pTimeOnFile,	// The output date and time
+				aSecToken,			// The security token
+				out m_hrComErr,		// Error from COM
+				out m_Token			// The client token
+				);
+
+			if ( pOutRC == 0 )
+				m_tid = Thread.CurrentThread.GetHashCode();			// The last opened thread 
+			}
+
 		public unsafe void CloseRecordLog(
 			out short pRet
 			)
@@ -2522,6 +2800,43 @@ namespace LANNOLOR.DB4CLR
 			// COM error is discarded.
 			m_Token = IntPtr.Zero;
 			m_hrComErr = 0xFFFFFFFF;
+			}
+
+		public unsafe void NextRecordLogRecord(
+			byte * pOutRecord,		// The output record
+			out uint pdwOutLth,		// The actual output length
+			uint dwMaxLth,			// Max size buffer
+			SDateTime * pdtRecTime,	// The time of the record read
+			out short pRet			// Error code returned as RetCode
+			)
+			{
+			pdwOutLth = 0;
+			if ( m_Token == IntPtr.Zero )
+				{
+				pRet = (short) DB4Return.WARN_NOTOPEN;
+				return;
+				}
+			if ( Thread.CurrentThread.GetHashCode() != m_tid )
+				throw new DB4Exception( DB4.LookUpExpString( "WrongThread" ) );
+
+			byte bConnected = 1;
+
+			m_hrComErr = 0xFFFFFFFF;
+			pRet = DllReadRecordLogNextRecordLogRecord(
+				(IntPtr) pOutRecord,	// The output record
+				out pdwOutLth,		// The actual output length
+				dwMaxLth,			// Max size buffer
+				(IntPtr) pdtRecTime,	// date
+				m_Token,			// The client token
+				out bConnected,		// Currently connected
+				out m_hrComErr		// Error from COM
+				);
+
+			if ( bConnected == 0 )
+				{
+				Release();
+				m_Token = IntPtr.Zero;
+				}
 			}
 
 		public unsafe void GetRecordLogStatus()
