@@ -486,14 +486,24 @@ static int16_t put_rec(SESS *s, uint32_t i, uint8_t *pOut, uint32_t *pdwOutLth, 
 	return OK;
 }
 
+/* The key+record as stored, at least a key long, in *pn bytes; NULL when it is too long. */
+static uint8_t *new_rec(DB *d, const uint8_t *pKeyRec, uint32_t *pn)
+{
+	uint32_t K = d->h.keyLth;
+	if (*pn > K && *pn - K > d->h.maxRecLth)
+		return NULL;
+	uint8_t *p = dup_pad(pKeyRec, *pn, K);
+	*pn = *pn < K ? K : *pn;
+	return p;
+}
+
 static int16_t rec_add(SESS *s, const uint8_t *pKeyRec, uint32_t n, uint8_t bSup, const uint8_t *ud, int16_t udl)
 {
 	DB *d = s->db;
-	uint32_t K = d->h.keyLth;
 	int found;
-	if (n > K && n - K > d->h.maxRecLth)
+	uint8_t *p = new_rec(d, pKeyRec, &n);
+	if (!p)
 		return RECTOOLONG;
-	uint8_t *p = dup_pad(pKeyRec, n, K);
 	uint32_t i = find(d, p, &found);
 	if (found)
 	{
@@ -504,11 +514,11 @@ static int16_t rec_add(SESS *s, const uint8_t *pKeyRec, uint32_t n, uint8_t bSup
 	memmove(d->recs + i + 1, d->recs + i, (d->n - i) * sizeof(REC));
 	d->n++;
 	d->recs[i].p = p;
-	d->recs[i].n = n < K ? K : n;
+	d->recs[i].n = n;
 	d->recs[i].ver = 1;
 	d->h.stats[ADDS]++;
 	if (!bSup)
-		log_entry(d, 'A', p, d->recs[i].n, ud, udl);
+		log_entry(d, 'A', p, n, ud, udl);
 	return OK;
 }
 
@@ -516,11 +526,10 @@ static int16_t rec_add(SESS *s, const uint8_t *pKeyRec, uint32_t n, uint8_t bSup
 static int16_t rec_upd(SESS *s, const uint8_t *pKeyRec, uint32_t n, uint8_t bSup, const uint8_t *ud, int16_t udl, int64_t chkVer, uint32_t vl)
 {
 	DB *d = s->db;
-	uint32_t K = d->h.keyLth;
 	int found;
-	if (n > K && n - K > d->h.maxRecLth)
+	uint8_t *p = new_rec(d, pKeyRec, &n);
+	if (!p)
 		return RECTOOLONG;
-	uint8_t *p = dup_pad(pKeyRec, n, K);
 	REC *r = &d->recs[find(d, p, &found)];
 	int16_t rc = !found ? NOTFOUND : chkVer >= 0 && getle((uint8_t *) &r->ver, vl) != chkVer ? RECNOTPROTECTED : OK;
 	if (rc)
@@ -530,7 +539,7 @@ static int16_t rec_upd(SESS *s, const uint8_t *pKeyRec, uint32_t n, uint8_t bSup
 	}
 	free(r->p);
 	r->p = p;
-	r->n = n < K ? K : n;
+	r->n = n;
 	r->ver++;
 	d->h.stats[UPDATES]++;
 	if (!bSup)
