@@ -1106,7 +1106,7 @@ int16_t DllSetRecordLoggingCopyDatabase(const char *newName, const char *newRecL
 //----------------------------------------------------------------
 // Status and text
 //----------------------------------------------------------------
-static int16_t put_stats(DB *d, uint8_t *pOut, uint16_t wOutLth, int16_t nVersion, uint8_t bClear)
+static int16_t put_stats(DB *d, uint8_t *pOut, uint16_t wOutLth, uint8_t bClear)
 {
 	uint32_t a[5] = { d->n, d->h.stats[READS], d->h.stats[ADDS], d->h.stats[UPDATES], d->h.stats[DELETES] };
 	for (uint32_t i = 0; i < 5 && (i + 1) * 4 <= wOutLth; i++)
@@ -1125,7 +1125,7 @@ int16_t DllGetDatabaseStats(const char *name, uint8_t *pOut, uint16_t wOutLth, i
 	if (nVersion != 1)
 		return WRONGVER;
 	GETDB(name);
-	put_stats(d, pOut, wOutLth, nVersion, bClear);
+	put_stats(d, pOut, wOutLth, bClear);
 	db_put(d);
 	return OK;
 }
@@ -1134,7 +1134,7 @@ int16_t DllGetOpenDatabaseStats(uint8_t *pOut, uint16_t wOutLth, int16_t nVersio
 {
 	ENTER;
 	DBSESS;
-	return nVersion != 1 ? WRONGVER : put_stats(d, pOut, wOutLth, nVersion, bClear);
+	return nVersion != 1 ? WRONGVER : put_stats(d, pOut, wOutLth, bClear);
 }
 
 int16_t DllGetStatus(uint8_t *pOut, uint16_t wOutLth, int16_t nVersion, uint32_t *hr)
