@@ -7,7 +7,7 @@ namespace LANNOLOR.DB4CLR
 internal enum DB4Return
 {
 	/// <summary>
-	///    The engine's answer to a successful OpenTemp.
+	///    The engine's warning that OpenTemp succeeded with the database read-locked.
 	/// </summary>
 	RET_WARN_READLOCKED = DB4RETCODES.OPENTEMPOK,
 	/// <summary>

@@ -2943,8 +2943,8 @@ namespace LANNOLOR.DB4CLR
 				out m_Token			// The client token
 				);
 
-			// The owning thread is recorded only when the native call returns RET_WARN_READLOCKED.
-			if ( pOutRC == (short) DB4Return.RET_WARN_READLOCKED )
+			// The owning thread is recorded on success (rc 0) or when the native call returns RET_WARN_READLOCKED.
+			if ( pOutRC == 0 || pOutRC == (short) DB4Return.RET_WARN_READLOCKED )
 				m_tid = Thread.CurrentThread.GetHashCode();			// The last opened thread 
 
 			}

@@ -449,7 +449,7 @@ static int16_t open_db(const char *name, uint8_t bReadOnly, uint8_t bExclusive, 
 		d->excl = s;
 	*pdwKeyLth = d->h.keyLth + s->verLth;
 	*Token = s;
-	return bTemp ? OPENTEMPOK : OK;
+	return bTemp && d->nSess > 1 ? OPENTEMPOK : OK;
 }
 
 //----------------------------------------------------------------

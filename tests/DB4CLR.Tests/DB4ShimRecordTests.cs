@@ -278,6 +278,12 @@ public class DB4ShimRecordTests : ShimTestBase
 		other.Add(B("k002b"), 5, 0, 0, 0, out rc);
 		Assert.Equal(RC(DB4RETCODES.INVROSTATE), rc);
 		other.Close(out rc);
+
+		shim.Close(out rc);
+		shim = new DB4Shim();
+		shim.OpenTemp(P("a.db4"), 0, 0, 0, 0, 0, 0, -1, out dwKeyLth, 0, "", out rc, "");
+		Assert.Equal(OK, rc);
+		Assert.Equal("k001a", Get(null));
 	}
 
 	[Fact]
