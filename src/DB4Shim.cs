@@ -2308,7 +2308,7 @@ namespace LANNOLOR.DB4CLR
 
 			char[] aFileName = GetCharArray(pFileName);
 
-			pRet = (short) DllEncryptGetFailedOpenAttempts(
+			pRet = DllEncryptGetFailedOpenAttempts(
 				aFileName,				// The filename
 				(IntPtr) pOutBuffer,			// The output buffer (caller provides)
 				out pdwOutLth,			// Set by server to the number of bytes returned
