@@ -71,7 +71,7 @@ namespace LANNOLOR.DB4CLR
 
 	internal interface IDB4Status
 	{
-		void IndexStatus(out uint pdwTotalL1Entries, out uint pdwUsedL1Entires, out short pRet);
+		void IndexStatus(out uint pdwTotalL1Entries, out uint pdwUsedL1Entries, out short pRet);
 		unsafe void IsInterfaceSupported(byte* refid, out short pRet, string pMachine);
 	}
 
