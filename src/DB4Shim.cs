@@ -2585,7 +2585,7 @@ namespace LANNOLOR.DB4CLR
 		public void AttachRecLogFile(
 			string pFileName,		// The filename of the database to rename
 			string pRecLogFileName,	// The drive|path|name for new record log file; pass empty if recording is to be turned off
-			byte bCreateNewRecLog,	// Set bNonZero segment char):
+			byte bCreateNewRecLog,	// Set non-zero to:
 							// - Cause a new file to be started even though source database might already be using 
 							// a record log file
 							// - Copy the current record log file to aNewFileName and continue logging
@@ -2607,7 +2607,7 @@ namespace LANNOLOR.DB4CLR
 			pRet = DllSetRecordLogging2AttachRecLogFile(
 				aFileName,			// The filename of the database to rename
 				aRecLogFileName,	// The drive|path|name for new record log file; pass empty if recording is to be turned off
-				bCreateNewRecLog,	// Set bNonZero segment char):
+				bCreateNewRecLog,	// Non-zero starts a new record log file
 				out m_hrComErr		// COM Error 
 				);
 		}
